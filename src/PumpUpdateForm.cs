@@ -638,7 +638,7 @@ namespace Pump_Updater
                         portUSB.ComPort.Encoding = Encoding.UTF8;
                         portUSB.ComPort.DataBits = 8;
                         portUSB.ComPort.Handshake = Handshake.None;
-                        portUSB.ComPort.DiscardNull = false;
+                        // DiscardNull keeps its default, false: Mono's setter throws NotImplementedException.
                         portUSB.ComPort.Open();
                         // Reads that get no reply within 2 seconds throw a timeout.
                         portUSB.ComPort.ReadTimeout = 2000;
