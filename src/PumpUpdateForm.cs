@@ -156,8 +156,9 @@ namespace Pump_Updater
                 Message = "Downloading update...";
 
                 // The reset is sent before any data block. Each run, including a resumed one,
-                // sends it again and starts from the first record of a new Srec.
+                // sends it again and starts from the first record of a new Srec, in an empty block.
                 cmdStatus = PumpCmd.Send_Reset();
+                xmitBufferIndex = 0;
 
                 record = new Srec(SrecFile);
                 do
