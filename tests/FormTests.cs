@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -86,11 +85,8 @@ namespace Pump_Updater.Tests
             {
                 using (PumpUpdateForm form = new PumpUpdateForm())
                 {
-                    form.Show();
-                    ChooseFile(form, file);
-                    Button update = Get<Button>(form, "buttonUpdate");
-                    update.PerformClick();
-                    Assert.True(PumpUntil(() => Get<Button>(form, "buttonReboot").Visible), Status(form) + "|" + Get<TextBox>(form, "textBoxProgress").Text + "|" + Get<BackgroundWorker>(form, "backgroundWorkerDownload").IsBusy + System.Threading.SynchronizationContext.Current);
+                    Button update = StartUpdate(form, file);
+                    Assert.True(PumpUntil(() => RunEnded(form)));
 
                     Assert.Equal("Update complete", Status(form));
                     Assert.Equal("Downloaded file: " + new FileInfo(file).Length + " bytes", Get<TextBox>(form, "textBoxProgress").Text);
@@ -110,13 +106,10 @@ namespace Pump_Updater.Tests
             {
                 using (PumpUpdateForm form = new PumpUpdateForm())
                 {
-                    form.Show();
-                    ChooseFile(form, file);
-                    Button update = Get<Button>(form, "buttonUpdate");
-                    update.PerformClick();
+                    Button update = StartUpdate(form, file);
                     Assert.True(PumpUntil(() => Get<ProgressBar>(form, "progressBarDownload").Value >= 10));
                     update.PerformClick();
-                    Assert.True(PumpUntil(() => Get<Button>(form, "buttonReboot").Visible), Status(form) + "|" + Get<TextBox>(form, "textBoxProgress").Text + "|" + Get<BackgroundWorker>(form, "backgroundWorkerDownload").IsBusy + System.Threading.SynchronizationContext.Current);
+                    Assert.True(PumpUntil(() => RunEnded(form)));
                     Assert.Equal("Download cancelled", Status(form));
                     Assert.Equal("Resume Update", update.Text);
 
@@ -143,7 +136,7 @@ namespace Pump_Updater.Tests
                     Signal(pump, "TERM");
                     pump.WaitForExit();
                     Get<Button>(form, "buttonUpdate").PerformClick();
-                    Assert.True(PumpUntil(() => Get<Button>(form, "buttonReboot").Visible), Status(form) + "|" + Get<TextBox>(form, "textBoxProgress").Text + "|" + Get<BackgroundWorker>(form, "backgroundWorkerDownload").IsBusy + System.Threading.SynchronizationContext.Current);
+                    Assert.True(PumpUntil(() => RunEnded(form)));
 
                     Assert.Equal("Failed to open USB data connection", Get<TextBox>(form, "textBoxProgress").Text);
                     Assert.Contains("Failed to open USB data connection", Status(form));

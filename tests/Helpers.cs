@@ -142,6 +142,22 @@ namespace Pump_Updater.Tests
                 .Invoke(dialog, new object[] { new System.ComponentModel.CancelEventArgs() });
         }
 
+        /// <summary>Shows the form, opens the file and presses Start Update; returns that button.</summary>
+        protected static Button StartUpdate(PumpUpdateForm form, string path)
+        {
+            form.Show();
+            ChooseFile(form, path);
+            Button update = Get<Button>(form, "buttonUpdate");
+            update.PerformClick();
+            return update;
+        }
+
+        /// <summary>The Reboot Pump button shows when a run completes, fails or is cancelled.</summary>
+        protected static bool RunEnded(PumpUpdateForm form)
+        {
+            return Get<Button>(form, "buttonReboot").Visible;
+        }
+
         /// <summary>One S-record line of the given type, with its byte count and checksum.</summary>
         protected static string Record(int type, uint address, params byte[] data)
         {
