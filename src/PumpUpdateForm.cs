@@ -97,6 +97,8 @@ namespace Pump_Updater
 
         private void backgroundWorkerDownload_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            // Stop disables the button while the worker is busy; it is enabled again here.
+            buttonUpdate.Enabled = true;
             if (e.Cancelled)
             {
                 Message = "Download cancelled";
@@ -432,10 +434,12 @@ namespace Pump_Updater
 
                 buttonUpdate.Text = "Resume Update";
                 buttonUpdate.ForeColor = Color.Green;
+                buttonUpdate.Enabled = !backgroundWorkerDownload.IsBusy;
                 buttonUpdate.Refresh();
 
                 // Cancellation is only requested. The worker stops at its next check between
-                // records, so a block already being sent finishes first.
+                // records, so a block already being sent finishes first. Resume stays disabled
+                // until then, as the worker cannot start again while busy.
                 backgroundWorkerDownload.CancelAsync();
 
             }

@@ -109,6 +109,8 @@ namespace Pump_Updater.Tests
                     Button update = StartUpdate(form, file);
                     Assert.True(PumpUntil(() => Get<ProgressBar>(form, "progressBarDownload").Value >= 10));
                     update.PerformClick();
+                    // Resume before the worker has ended does not start it again.
+                    update.PerformClick();
                     Assert.True(PumpUntil(() => RunEnded(form)));
                     Assert.Equal("Download cancelled", Status(form));
                     Assert.Equal("Resume Update", update.Text);
