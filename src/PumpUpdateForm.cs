@@ -653,6 +653,8 @@ namespace Pump_Updater
                 }
                 catch
                 {
+                    // A port that failed to open is not kept, so the next call tries again.
+                    portUSB.ComPort = null;
                     return false;
                 }
                 return true;
