@@ -253,17 +253,14 @@ namespace Pump_Updater
         /// </summary>
         private void writeBuffer()
         {
-            Byte[] msg1 = new byte[4];
-            Byte[] msg2 = new byte[4];
-
             // BitConverter uses machine byte order, so on little-endian Windows a base of 0x1000
             // goes out as 00 10 00 00.
-            msg1 = BitConverter.GetBytes(baseAddress);
-            msg2 = BitConverter.GetBytes(xmitBufferIndex);
+            Byte[] addressBytes = BitConverter.GetBytes(baseAddress);
+            Byte[] lengthBytes = BitConverter.GetBytes(xmitBufferIndex);
 
             // The length goes first and the address second. The pump must accept this header
             // before the bulk data is sent and its response read.
-            cmdStatus = PumpCmd.Send_SendData(msg2, msg1);
+            cmdStatus = PumpCmd.Send_SendData(lengthBytes, addressBytes);
 
             if (cmdStatus == PumpCmd.ReturnCodes.CMD_SUCCESS)
             {
