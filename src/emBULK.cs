@@ -71,7 +71,7 @@ namespace Pump_Updater
             // Always addresses device index 0.
             int length = emBULK.USBBULK_WriteEx(0, buffer, count);
             // True only when the whole buffer was written; a short write is not retried.
-            return length == count ? true : false;
+            return length == count;
         }
         
     }
